@@ -1,0 +1,55 @@
+using UnityEngine;
+using System;
+
+public class Health : MonoBehaviour, IDamagable {
+
+    public event Action EventDamaged;
+    public event Action EventDeath;
+
+    public bool IsAlive {
+        get; private set;
+    }
+
+    public float CurHealth {
+        get; private set;
+    }
+
+    public float MaxHealth {
+        get; private set;
+    }
+
+    [SerializeField]
+    private float _health = 100;
+
+    private void Awake() {
+        IsAlive = true;
+        CurHealth = _health;
+        MaxHealth = _health;
+    }
+
+    public void Reset() {
+        IsAlive = true;
+        CurHealth = MaxHealth;
+    }
+
+    public void Damage(float amount) {
+        // Damaging after death still raises both events again; health is clamped to zero each
+        // time.
+        CurHealth -= amount;
+
+        if (EventDamaged != null) {
+            EventDamaged();
+        }
+
+        // Health is clamped to zero and the death event fires on every hit at or below zero, not
+        // just the first.
+        if (CurHealth <= 0) {
+            CurHealth = 0;
+            IsAlive = false;
+
+            if (EventDeath != null) {
+                EventDeath();
+            }
+        }
+    }
+}
