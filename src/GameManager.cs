@@ -67,6 +67,7 @@ public class GameManager : Singleton<GameManager>
             // on the same player would double them.
             pHealth.EventShieldEmptied += OnPlayerShieldEmptied;
             pHealth.EventDeath += OnPlayerDeath;
+            player.EventFamilyMemberJoin += OnPlayerFamilyMemberJoin;
         }
 
         foreach (FamilyController member in familyPrefabs) {
@@ -108,6 +109,14 @@ public class GameManager : Singleton<GameManager>
     void OnPlayerDeath()
     {
         TriggerGameOverCondition();
+    }
+
+    void OnPlayerFamilyMemberJoin()
+    {
+        // The whole family found wins the game.
+        if (player.activeFamily.Count == familyPrefabs.Length) {
+            TriggerVictoryCondition();
+        }
     }
 
     public void TriggerVictoryCondition()

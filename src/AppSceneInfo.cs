@@ -1,0 +1,3 @@
+public static class AppSceneInfo {
+    public const string CreditSceneName = "Credits";
+}
