@@ -31,9 +31,9 @@ namespace UnityEngine {
             return root;
         }
 
-        /// The live components of active objects.
-        public static IEnumerable<T> All<T>() {
-            return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
+        /// The live components of active objects, or of all live objects.
+        public static IEnumerable<T> All<T>(bool includeInactive = false) {
+            return objects.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
         }
 
         /// Destroys everything, then forgets scenes, time and input, as a new start of the player.
