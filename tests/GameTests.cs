@@ -278,7 +278,9 @@ public class GameTests {
         var agent = Find<AgentController>("Agent");
         Type("wait 60");
         Assert.NotEqual(new Vector3(0, 14), agent.transform.position);
-        Walk(-2, 2);
+        // Around Father, who would follow above the player and take the agent's shots.
+        Walk(-3, 2);
+        Walk(-3, 6);
         for (var i = 0; i < 12 && Vector3.Distance(agent.transform.position, Player.transform.position) > 5; i++) {
             var way = (agent.transform.position - Player.transform.position).normalized;
             Walk(Player.transform.position.x + way.x, Player.transform.position.y + way.y);

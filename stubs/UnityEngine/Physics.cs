@@ -40,9 +40,17 @@ namespace UnityEngine {
         static HashSet<Tuple<Collider2D, Collider2D>> contacts = new HashSet<Tuple<Collider2D, Collider2D>>();
         static readonly HashSet<Tuple<Collider2D, Collider2D>> ignored = new HashSet<Tuple<Collider2D, Collider2D>>();
 
+        static readonly HashSet<int> ignoredLayers = new HashSet<int>();
+
         internal static void Reset() {
             contacts.Clear();
             ignored.Clear();
+            ignoredLayers.Clear();
+        }
+
+        /// The project's layer collision matrix: objects on these two layers never touch.
+        public static void IgnoreLayerCollision(int layer1, int layer2) {
+            ignoredLayers.Add(1 << layer1 | 1 << layer2);
         }
 
         public static void IgnoreCollision(Collider2D a, Collider2D b) {
@@ -96,6 +104,7 @@ namespace UnityEngine {
                 for (var j = i + 1; j < cols.Count; j++) {
                     var pair = Tuple.Create<Collider2D, Collider2D>(cols[i], cols[j]);
                     if (cols[i].gameObject != cols[j].gameObject && !ignored.Contains(pair)
+                        && !ignoredLayers.Contains(1 << cols[i].gameObject.layer | 1 << cols[j].gameObject.layer)
                         && Vector3.Distance(cols[i].transform.position, cols[j].transform.position) < cols[i].radius + cols[j].radius) {
                         now.Add(contacts.Contains(Tuple.Create(pair.Item2, pair.Item1)) ? Tuple.Create(pair.Item2, pair.Item1) : pair);
                     }
