@@ -165,9 +165,8 @@ public class GameTests {
         Walk(0, 3);
         Walk(0, -3);
         Walk(3, 0);
-        var log = Captured();
         Assert.DoesNotContain("VICTORY", Program.Status());
-        log = Captured("move -1 0", "wait 90");
+        var log = Captured("move -1 0", "wait 90");
         Assert.Equal(4, Player.activeFamily.Count);
         Assert.Contains("plays victory", log);
         Assert.Contains("VICTORY", Program.Status());
@@ -322,8 +321,10 @@ public class GameTests {
         Type("move -1 0", "wait 15", "move 0 0");
         Assert.True(Part(ambusher, "Active").activeSelf);
         Assert.True(ambusher.IsRunning);
-        Type("wait 40");
+        var start = Player.transform.position;
+        Type("wait 60");
         Assert.Equal(60, Health.CurHealth);
+        Assert.True(Player.transform.position.x - start.x > 2);
         Assert.True(Part(ambusher, "Hidden").activeSelf);
         Assert.False(ambusher.IsRunning);
     }
@@ -369,6 +370,7 @@ public class GameTests {
         Assert.Equal(150, fill.layout.preferredWidth, 0);
         Type("wait 31");
         Assert.Equal(200, fill.layout.preferredWidth);
+        Assert.Equal(new Vector2(100, 20), fill.fill.sizeDelta);
         fill.SetFillColor(Color.red);
         Assert.Equal(Color.red, image.color);
     }
