@@ -23,7 +23,6 @@ namespace UnityEngine {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public void SetFloat(string name, float value) { values[name] = value; }
         public void SetTexture(string name, Texture2D value) { values[name] = value; }
-        public float GetFloat(string name) { object v; return values.TryGetValue(name, out v) ? (float)v : 0; }
     }
 
     public class Texture2D : Object { }

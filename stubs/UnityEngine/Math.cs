@@ -101,12 +101,10 @@ namespace UnityEngine {
     }
 
     public static class Mathf {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
+        public const float Deg2Rad = (float)Math.PI / 180f;
+        public const float Rad2Deg = 180f / (float)Math.PI;
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Clamp(float f, float min, float max) { return Math.Clamp(f, min, max); }
@@ -143,5 +141,5 @@ namespace UnityEngine {
         public float width, height;
     }
 
-    public enum KeyCode { None, Escape, L, O, P }
+    public enum KeyCode { Escape, L, O, P }
 }
