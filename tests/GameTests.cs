@@ -32,6 +32,13 @@ public class GameTests {
         Type(FormattableString.Invariant($"move {dir.x} {dir.y}"), "wait " + (int)(way.magnitude * 15), "move 0 0", "wait 1");
     }
 
+    /// Ten presses of the debug key that deals 10 damage.
+    private static void LoseAllHealth() {
+        for (var i = 0; i < 10; i++) {
+            Type("press l", "wait 1");
+        }
+    }
+
     private static void Look(Vector3 direction) {
         Type(FormattableString.Invariant($"look {direction.x} {direction.y}"));
     }
@@ -148,9 +155,7 @@ public class GameTests {
     [Fact]
     public void NoHealthShowsGameOverThenCredits() {
         StartLevel();
-        for (var i = 0; i < 10; i++) {
-            Type("press l", "wait 1");
-        }
+        LoseAllHealth();
         Assert.Equal(0, Health.CurHealth);
         Assert.Contains("GAME OVER", Program.Status());
         Type("wait 290");
@@ -188,9 +193,7 @@ public class GameTests {
     [Fact]
     public void CreditsGoBackToTheTitleOnA() {
         StartLevel();
-        for (var i = 0; i < 10; i++) {
-            Type("press l", "wait 1");
-        }
+        LoseAllHealth();
         Type("wait 310");
         Assert.Equal("Credits", Engine.Scene);
         Type("wait 2", "press XB_A_BTN", "wait 40");
