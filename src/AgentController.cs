@@ -86,9 +86,9 @@ public class AgentController : MonoBehaviour {
             } else {
                 SetIsMoving(true);
 
-                // Moving less than 0.05 units a frame counts as being stuck. After a second of
+                // Moving at less than half its speed counts as being stuck. After a second of
                 // that, a new wander point is chosen.
-                if (Vector3.Distance(lastPosition, transform.position) < 0.05f) {
+                if (Vector3.Distance(lastPosition, transform.position) < movementSpeed * Time.deltaTime * 0.5f) {
                     stuckCounter += Time.deltaTime;
                 } else {
                     stuckCounter = 0;

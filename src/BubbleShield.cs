@@ -21,6 +21,7 @@ public class BubbleShield : MonoBehaviour {
 	public void OnEnable(){
 		shieldMaterial.SetFloat("_shieldScale", scale);
 		health.Reset();
+		health.EventDeath -= OnDeath;
 		health.EventDeath += OnDeath;
 	}
 	void OnDeath(){

@@ -33,16 +33,18 @@ public class Health : MonoBehaviour, IDamagable {
     }
 
     public void Damage(float amount) {
-        // Damaging after death still raises both events again; health is clamped to zero each
-        // time.
+        if (!IsAlive) {
+            return;
+        }
+
         CurHealth -= amount;
 
         if (EventDamaged != null) {
             EventDamaged();
         }
 
-        // Health is clamped to zero and the death event fires on every hit at or below zero, not
-        // just the first.
+        // Health is clamped to zero and the death event fires once, on the first hit at or below
+        // zero.
         if (CurHealth <= 0) {
             CurHealth = 0;
             IsAlive = false;

@@ -48,8 +48,8 @@ public class MegaShootAbility : PlayerAbility {
         base.Update();
         if (IsActive) {
             counter -= Time.deltaTime;
-            // Expiry restores the laser and clears the mega look on every floater, but the rest of
-            // this frame's firing block still runs.
+            // Expiry restores the laser and clears the mega look on every floater, and nothing more
+            // fires this frame.
             if (counter <= 0) {
                 IsActive = false;
                 Player.SetLazerActive(true);
@@ -62,6 +62,7 @@ public class MegaShootAbility : PlayerAbility {
                     }
                 }
                 Debug.Log("Mega Shoot Deactivated");
+                return;
             }
 
             fireCounter -= Time.deltaTime;
@@ -73,9 +74,10 @@ public class MegaShootAbility : PlayerAbility {
                 proj.transform.eulerAngles = Player.ProjSpawnRotation;
                 proj.Aim(dir);
                 source.PlayOneShot(fireAudio);
-                // Player.ProjFloater is dereferenced here without the null check used elsewhere.
-                Player.ProjFloater.Aim(dir);
-                Player.ProjFloater.SetAsMega(true);
+                if (Player.ProjFloater != null) {
+                    Player.ProjFloater.Aim(dir);
+                    Player.ProjFloater.SetAsMega(true);
+                }
 
                 // Each shot ignores its own shooter's collider so it does not explode on spawn.
                 Physics2D.IgnoreCollision(proj.GetComponent<Collider2D>(), Player.GetComponent<Collider2D>());
@@ -124,8 +126,8 @@ public class MegaShootAbility : PlayerAbility {
     /// short.
     /// </summary>
     public override void OnCooldownReset() {
-        IsActive = false;
-        counter = duration;
+        // A burst still running runs out in this frame's Update, which restores the laser.
+        counter = 0;
         Debug.Log("Mega Shoot Cooldown Refreshed");
     }
 

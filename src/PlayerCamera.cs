@@ -21,24 +21,27 @@ public class PlayerCamera : Singleton<PlayerCamera> {
     }
 
     /// <summary>
-    /// ShakeOffset is never reset after the loop, so the last random offset persists until the next
-    /// shake.
+    /// ShakeOffset goes back to zero after the loop unless a newer shake has set its own offset.
     /// </summary>
     private IEnumerator ShakeRoutine(float duration, float magnitude) {
         Vector3 originalPos = transform.localPosition;
 
         float elapsed = 0.0f;
+        Vector3 offset = Vector3.zero;
 
         // A duration of 0 still runs one frame, which the laser uses as a per-frame jitter.
         while(elapsed <= duration) {
             float x = UnityEngine.Random.Range(-1f, 1f) * magnitude;
             float y = UnityEngine.Random.Range(-1f, 1f) * magnitude;
 
-            ShakeOffset = new Vector3(x, y, 0);
+            ShakeOffset = offset = new Vector3(x, y, 0);
 
             elapsed += Time.deltaTime;
 
             yield return null;
+        }
+        if (ShakeOffset == offset) {
+            ShakeOffset = Vector3.zero;
         }
     }
 }

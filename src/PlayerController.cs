@@ -323,7 +323,7 @@ public class PlayerController : Singleton<PlayerController> {
     }
 
     public void OnFamilyMemberLeave(FamilyController member) {
-        if (activeFamilyMembers.Contains(member.Member)) {
+        if (activeFamily.Contains(member)) {
             activeFamilyMembers.Remove(member.Member);
             activeFamily.Remove(member);
 

@@ -230,9 +230,23 @@ public class GameTests {
         Assert.Equal(2, Engine.All<Projectile>().Count());
         Assert.NotEqual(normal, floater.sprite);
         Assert.False(Part(Player, "Beam").activeSelf);
-        Type("wait 180");
-        Assert.True(Part(Player, "Beam").activeSelf);
+        // The stick pushed again on the frame the burst runs out fires nothing more.
+        var mega = Player.GetComponent<MegaShootAbility>();
+        Look(Vector3.zero);
+        Type("wait 178");
+        Assert.True(mega.IsActive);
+        Look(Vector3.right);
+        Type("wait 1");
+        Assert.False(mega.IsActive);
         Assert.Equal(normal, floater.sprite);
+        Type("wait 1");
+        Assert.True(Part(Player, "Beam").activeSelf);
+        // A player without a floater still fires the whole volley.
+        Program.Set(Player, "_projFloater", (RandomFloater)null);
+        Type("wait 180");
+        var shots = Engine.All<Projectile>().Count();
+        Type("press XB_B_BTN", "wait 1");
+        Assert.Equal(shots + 2, Engine.All<Projectile>().Count());
     }
 
     [Fact]
@@ -298,6 +312,26 @@ public class GameTests {
         }
         Assert.Equal(0, agent.GetComponent<Health>().CurHealth);
         Assert.True(agent == null);
+    }
+
+    [Fact]
+    public void AgentWalksToAFarWanderPointWithoutPausing() {
+        StartLevel();
+        var agent = Program.Set(Find<AgentController>("Agent"), "wonderRange", 400f);
+        // The next pause picks the far point.
+        for (var i = 0; i < 120 && agent.IsWaiting; i++) {
+            Type("wait 1");
+        }
+        for (var i = 0; i < 300 && !agent.IsWaiting; i++) {
+            Type("wait 1");
+        }
+        for (var i = 0; i < 120 && agent.IsWaiting; i++) {
+            Type("wait 1");
+        }
+        for (var i = 0; i < 90; i++) {
+            Type("wait 1");
+            Assert.False(agent.IsWaiting);
+        }
     }
 
     [Fact]
