@@ -39,6 +39,13 @@ public class GameTests {
         }
     }
 
+    /// Steps one frame at a time while the condition holds, for at most the given frames.
+    private static void WaitWhile(Func<bool> holds, int frames) {
+        for (var i = 0; i < frames && holds(); i++) {
+            Type("wait 1");
+        }
+    }
+
     private static void Look(Vector3 direction) {
         Type(FormattableString.Invariant($"look {direction.x} {direction.y}"));
     }
@@ -319,15 +326,9 @@ public class GameTests {
         StartLevel();
         var agent = Program.Set(Find<AgentController>("Agent"), "wonderRange", 400f);
         // The next pause picks the far point.
-        for (var i = 0; i < 120 && agent.IsWaiting; i++) {
-            Type("wait 1");
-        }
-        for (var i = 0; i < 300 && !agent.IsWaiting; i++) {
-            Type("wait 1");
-        }
-        for (var i = 0; i < 120 && agent.IsWaiting; i++) {
-            Type("wait 1");
-        }
+        WaitWhile(() => agent.IsWaiting, 120);
+        WaitWhile(() => !agent.IsWaiting, 300);
+        WaitWhile(() => agent.IsWaiting, 120);
         for (var i = 0; i < 90; i++) {
             Type("wait 1");
             Assert.False(agent.IsWaiting);
