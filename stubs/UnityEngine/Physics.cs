@@ -58,7 +58,7 @@ namespace UnityEngine {
             ignored.Add(Tuple.Create(b, a));
         }
 
-        /// Solid circles on the mask, nearest first.
+        /// Solid circles on the mask.
         static IEnumerable<CircleCollider2D> Solid(int layerMask) {
             return Engine.All<CircleCollider2D>().Where(c => c.enabled && !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0);
         }
