@@ -49,8 +49,7 @@ public class PopupController : MonoBehaviour {
 
     public void SetVisiblity(bool isVisible)
     {
-        bool visibleBool = true;
-        activeVisual.SetActive(isVisible == visibleBool);
+        activeVisual.SetActive(isVisible);
         hiddenVisual.SetActive(!isVisible);
     }
 
