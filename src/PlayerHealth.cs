@@ -201,7 +201,7 @@ public class PlayerHealth : MonoBehaviour, IDamagable {
 
         public float GetPercent() {
             // A shield with Max 0 gives NaN here.
-            return Cur / (float)Max;
+            return Cur / Max;
         }
     }
 }
